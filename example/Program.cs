@@ -37,7 +37,7 @@ public static class Program
         Make("Canvas/HealthBar", typeof(Slider)).GetComponent<Slider>().value = 1;
         Set(player, "speed", 5f, "jumpPower", 6f, "bloodParticles", Make("Player/Blood", typeof(ParticleSystem)).GetComponent<ParticleSystem>(),
             "fireballObject", fireball, "canvas", GameObject.Find("Canvas"), "healthBar", GameObject.Find("HealthBar"), "nameDisplay", Make("Canvas/Name", typeof(TextMeshProUGUI)));
-        Engine.roots.Clear();
+        Engine.roots.Clear(); // the prefabs leave the scene
 
         Make("NetworkManager", typeof(NetworkManager), typeof(UnityTransport)).GetComponent<NetworkManager>().playerPrefab = player;
         Set(Make("MainCanvas/NetworkUI", typeof(NetworkUI)), "clientButton", Make("NetworkUI/ClientButton", typeof(Button)).GetComponent<Button>(),

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: a scene of GameObjects, a frame loop, input, sphere physics, plain maths.
+// Stand-in for the Unity engine: a scene of GameObjects, a frame loop, input, sphere colliders, plain maths.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -252,6 +252,7 @@ public static class Input
     public static bool GetMouseButtonDown(int button) => GetMouseButton(button) && !heldBefore.Contains(KeyCode.Mouse0 + button);
     public static bool GetMouseButtonUp(int button) => !GetMouseButton(button) && heldBefore.Contains(KeyCode.Mouse0 + button);
     public static void SetAxis(string axisName, float value) => axes[axisName] = value;
+    // A new set each time, so that heldBefore keeps the last frame's.
     public static void SetKey(KeyCode key, bool down) => held = down ? held.Append(key).ToHashSet() : held.Where(k => k != key).ToHashSet();
     internal static void EndFrame() => heldBefore = held;
 

@@ -24,7 +24,7 @@ public class GameTests
         var network = NetworkManager.Singleton;
         var address = network.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Address;
         Assert.Equal(("localhost", id == 0, true), (address, network.IsServer, network.IsClient));
-        Assert.Null(GameObject.Find("ClientButton") ?? GameObject.Find("AddressInput") ?? GameObject.Find("NameInput"));
+        Assert.Null(GameObject.Find("HostButton") ?? GameObject.Find("ClientButton") ?? GameObject.Find("AddressInput") ?? GameObject.Find("NameInput"));
         var offset = Body(id).position - GameObject.Find("PlayerSpawn").transform.position;
         Assert.True(offset.x * offset.x <= 25 && offset.z * offset.z <= 25);
     }
@@ -53,6 +53,7 @@ public class GameTests
         Do("axis Horizontal 0", "key Space up", "frames 50");
         Near(start + new Vector3(1, 0, 1), Body(0).position);
         Assert.Equal(other, Body(1).position);
+        Assert.NotEqual(Body(0).GetComponent<Renderer>().material.color, Body(1).GetComponent<Renderer>().material.color);
     }
 
     [Fact]
@@ -62,14 +63,18 @@ public class GameTests
         var start = Body(0).position;
         Assert.Contains("looking (0.00, 1.00, 0.00)", Do("frames 10"));
         Near(start + Vector3.right, Body(0).position);
-        Assert.Null(Body(1).Find("Main Camera").GetComponent<Camera>());
+        Assert.False(Body(0).Find("Eye1").gameObject.activeSelf || Body(0).Find("Eye2").gameObject.activeSelf);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.Null(Body(1).Find("Main Camera").GetComponent<Camera>() ?? (object)Body(1).Find("Main Camera").GetComponent<AudioListener>());
     }
 
     [Fact]
     public void SpawnerSpawnsEnemiesOnTheServerOnly()
     {
         Assert.Contains("Enemy at (20.00, 0.00, 20.00)", Do("host", "frames 1"));
-        Assert.Contains(Object.FindObjectsOfType<UnityEngine.AI.NavMeshAgent>().Single().areaMask, new[] { 23, 15 });
+        var enemy = Object.FindObjectsOfType<EnemyAI>().Single();
+        Assert.Contains(enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().areaMask, new[] { 23, 15 });
+        Assert.True(enemy.GetComponent<NetworkObject>().IsSpawned);
         Assert.Equal(3, Do("frames 260").Split("Enemy").Length);
         Program.Build();
         Assert.DoesNotContain("Enemy", Do("client", "frames 300"));
@@ -84,6 +89,7 @@ public class GameTests
         Assert.Contains("health 80 bar 0.80", Do("frames 30"));
         Assert.Contains("health 80", Do("frames 20"));
         Assert.Contains("health 60", Do("frames 20"));
+        Assert.True(enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().speed > 2);
         Body(0).position = enemy.position + Vector3.right * 20;
         Body(1).position = enemy.position + Vector3.right * 1.5f;
         Assert.Contains("health 60", Do("frames 60"));
