@@ -46,9 +46,9 @@ public static class Engine
         }
     }
 
-    internal static void Send(Component c, string message, params object[] args) =>
+    internal static void Send(Component c, string message) =>
         c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            ?.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null);
+            ?.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null);
 
     internal static IEnumerable<GameObject> All() => roots.ToList().SelectMany(Tree);
     internal static IEnumerable<GameObject> Tree(GameObject g) => g.transform.children.ToList().SelectMany(c => Tree(c.gameObject)).Prepend(g);
