@@ -58,7 +58,7 @@ public static class Program
         var words = line.Split(' ');
         var pressed = words[^1] == "down";
         switch (words[0]) {
-            case "name": case "address": Text(words[0] == "name" ? "Name" : "Address").text = line[(words[0].Length + 1)..]; break;
+            case "name": case "address": GameObject.Find((words[0] == "name" ? "Name" : "Address") + "Input/Text Area/Text").GetComponent<TextMeshProUGUI>().text = line[(words[0].Length + 1)..]; break;
             case "host": case "client": GameObject.Find(words[0] == "host" ? "HostButton" : "ClientButton").GetComponent<Button>().onClick.Invoke(); break;
             case "join": NetworkManager.Singleton.ConnectClient(1); break;
             case "axis": Input.SetAxis(string.Join(' ', words[1..^1]), float.Parse(words[^1])); break;
@@ -69,8 +69,6 @@ public static class Program
         }
         return "";
     }
-
-    static TextMeshProUGUI Text(string field) => GameObject.Find(field + "Input/Text Area/Text").GetComponent<TextMeshProUGUI>();
 
     static string Frames(int count)
     {

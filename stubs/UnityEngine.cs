@@ -18,9 +18,9 @@ public static class Engine
         Cursor.lockState = CursorLockMode.None;
     }
 
-    public static void Awake(IEnumerable<GameObject> objects = null)
+    public static void Awake()
     {
-        foreach (var c in (objects ?? All()).SelectMany(g => g.components).ToList()) Send(c, "Awake");
+        foreach (var c in All().SelectMany(g => g.components).ToList()) Send(c, "Awake");
     }
 
     // FixedUpdate, Update, navigation; Start before a script's first message.
@@ -76,7 +76,6 @@ public class Object
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (f.IsPublic || f.IsDefined(typeof(SerializeField)))
                         f.SetValue(to, f.GetValue(from) is Object o && map.TryGetValue(o, out var m) ? m : f.GetValue(from));
-        Engine.Awake(Engine.Tree(clone));
         return clone;
     }
 

@@ -3,8 +3,6 @@ using Unity.Netcode;
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 // Each test plays the start's scene through its commands.
 public class GameTests
 {
