@@ -23,12 +23,13 @@ public static class Engine
         foreach (var c in All().SelectMany(g => g.components).ToList()) Send(c, "Awake");
     }
 
-    // FixedUpdate, Update, navigation; Start before a script's first message.
+    // FixedUpdate, physics, Update, navigation; Start before a script's first message.
     public static void Run(int frames, float deltaTime = 0.02f)
     {
         for (; frames > 0; frames--) {
             Time.deltaTime = deltaTime;
             Each("FixedUpdate");
+            Rigidbody.Step(deltaTime);
             Each("Update");
             AI.NavMeshAgent.Step(deltaTime);
             Input.EndFrame();
@@ -46,9 +47,9 @@ public static class Engine
         }
     }
 
-    internal static void Send(Component c, string message) =>
+    internal static void Send(Component c, string message, params object[] args) =>
         c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            ?.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null);
+            ?.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null);
 
     internal static IEnumerable<GameObject> All() => roots.ToList().SelectMany(Tree);
     internal static IEnumerable<GameObject> Tree(GameObject g) => g.transform.children.ToList().SelectMany(c => Tree(c.gameObject)).Prepend(g);
@@ -237,7 +238,7 @@ public static class Random
 
 public static class Time { public static float deltaTime; }
 
-public enum KeyCode { Space = 32, Mouse0 = 323, Mouse1 }
+public enum KeyCode { Space, Mouse0, Mouse1 }
 
 // A button is "down" or "up" only in the first frame after.
 public static class Input
@@ -276,11 +277,7 @@ public class Camera : Behaviour { }
 
 public class AudioListener : Behaviour { }
 
-public class Material
-{
-    public Color color;
-    public void SetColor(string name, Color value) => color = value;
-}
+public class Material { public void SetColor(string name, Color value) { } }
 
 public class Renderer : Component { public Material material { get; } = new(); }
 
@@ -305,13 +302,31 @@ public class CharacterController : Collider
     }
 }
 
-// Rigidbody physics and raycasts only compile: the issue "Pick up items and cast fireballs" is blocked.
 public class Rigidbody : Component
 {
     public bool useGravity = true;
     public float drag;
-    public void AddForce(Vector3 force) { }
-    public void MovePosition(Vector3 position) { }
+    public Vector3 velocity;
+    List<Collider> touching = new();
+
+    public void AddForce(Vector3 force) => velocity += force * Time.deltaTime;
+    public void MovePosition(Vector3 position) => transform.position = position;
+
+    // Mass 1: gravity, drag, velocity, the ground y = 0; OnCollisionEnter to its scripts as a touch starts.
+    internal static void Step(float deltaTime)
+    {
+        foreach (var body in Object.FindObjectsOfType<Rigidbody>().Where(b => b.alive)) {
+            if (body.useGravity) body.velocity.y -= 9.81f * deltaTime;
+            body.velocity *= 1 - body.drag * deltaTime;
+            var p = body.transform.position + body.velocity * deltaTime;
+            if (p.y < 0) (p.y, body.velocity) = (0, default);
+            body.transform.position = p;
+            var now = Physics.OverlapSphere(p, body.GetComponent<Collider>().radius).Where(c => c.gameObject != body.gameObject).ToList();
+            foreach (var c in now.Except(body.touching))
+                foreach (var script in body.gameObject.components) Engine.Send(script, "OnCollisionEnter", new Collision { gameObject = c.gameObject });
+            body.touching = now;
+        }
+    }
 }
 
 public class Collision { public GameObject gameObject; }
@@ -320,10 +335,12 @@ public struct RaycastHit { public Collider collider; }
 
 public static class Physics
 {
+    // In steps of 0.1, leaving out colliders that hold the origin.
     public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
     {
-        hitInfo = default;
-        return false;
+        hitInfo.collider = Enumerable.Range(0, (int)(maxDistance * 10) + 1).SelectMany(i => OverlapSphere(origin + direction.normalized * (i / 10f), 0))
+            .Except(OverlapSphere(origin, 0)).FirstOrDefault();
+        return hitInfo.collider != null;
     }
 
     public static Collider[] OverlapSphere(Vector3 position, float radius) =>

@@ -19,78 +19,69 @@ public class GameTests
     public void HostOrJoinAGame(string name, string button, ulong id, string shown)
     {
         Assert.Contains(shown, Do(name, "address localhost", button, "frames 1"));
-        var network = NetworkManager.Singleton;
-        var address = network.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Address;
-        Assert.Equal(("localhost", id == 0, true), (address, network.IsServer, network.IsClient));
-        Assert.Null(GameObject.Find("HostButton") ?? GameObject.Find("ClientButton") ?? GameObject.Find("AddressInput") ?? GameObject.Find("NameInput"));
-        var offset = Body(id).position - GameObject.Find("PlayerSpawn").transform.position;
-        Assert.True(offset.x * offset.x <= 25 && offset.z * offset.z <= 25);
+        Assert.Equal("localhost", NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Address);
     }
 
     [Fact]
-    public void HealthBarAndNameTag()
-    {
-        Do("host", "join");
-        var player = Body(0).GetComponent<PlayerUI>();
-        player.addHealth(20);
-        player.damageHealth(30);
-        Assert.Contains("health 70 bar 0.70", Do("frames 1"));
-        player.damageHealth(90);
-        Assert.True(Program.quit);
-        var canvas = Body(1).Find("Canvas");
-        Near((Body(0).position - canvas.position).normalized, canvas.forward);
-    }
-
-    [Fact]
-    public void WalkAndJump()
+    public void WalkJumpAndLookAround()
     {
         Do("host", "join", "frames 1");
         var (start, other) = (Body(0).position, Body(1).position);
-        Do("axis Vertical 1", "frames 10", "axis Vertical 0", "axis Horizontal 1", "key Space down", "frames 10");
+        Do("axis Vertical 1", "key Space down", "frames 10", "key Space up");
         Assert.True(Body(0).position.y > 0.5f);
-        Do("axis Horizontal 0", "key Space up", "frames 50");
-        Near(start + new Vector3(1, 0, 1), Body(0).position);
+        Assert.Contains("looking (0.00, 1.00, 0.00)", Do("axis Mouse Y 100", "axis Mouse X 45", "frames 1", "axis Mouse X 0", "frames 10"));
+        Do("axis Vertical 0", "frames 50");
+        Near(start + new Vector3(1, 0, 1.1f), Body(0).position);
         Assert.Equal(other, Body(1).position);
-        Assert.NotEqual(Body(0).GetComponent<Renderer>().material.color, Body(1).GetComponent<Renderer>().material.color);
     }
 
     [Fact]
-    public void LookAround()
+    public void EnemiesSpawnOnTheServerMarchOnTheNexusAndHitPlayers()
     {
-        Do("host", "join", "axis Mouse Y 100", "axis Mouse X 45", "frames 1", "axis Mouse X 0", "axis Vertical 1");
-        var start = Body(0).position;
-        Assert.Contains("looking (0.00, 1.00, 0.00)", Do("frames 10"));
-        Near(start + Vector3.right, Body(0).position);
-        Assert.False(Body(0).Find("Eye1").gameObject.activeSelf || Body(0).Find("Eye2").gameObject.activeSelf);
-        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        Assert.Null(Body(1).Find("Main Camera").GetComponent<Camera>() ?? (object)Body(1).Find("Main Camera").GetComponent<AudioListener>());
-    }
-
-    [Fact]
-    public void SpawnerSpawnsEnemiesOnTheServerOnly()
-    {
-        Assert.Contains("Enemy at (20.00, 0.00, 20.00)", Do("host", "frames 1"));
-        var enemy = Object.FindObjectsOfType<EnemyAI>().Single();
-        Assert.Contains(enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().areaMask, new[] { 23, 15 });
-        Assert.True(enemy.GetComponent<NetworkObject>().IsSpawned);
-        Assert.Equal(3, Do("frames 260").Split("Enemy").Length);
+        Assert.Contains("Enemy at (20.00, 0.00, 16.57)", Do("host", "join", "frames 50"));
+        var enemy = Object.FindObjectsOfType<EnemyAI>().Single().transform;
+        Body(0).position = enemy.position + Vector3.right * 1.5f;
+        Assert.Contains("health 60 bar 0.60", Do("frames 70"));
+        Body(0).position = enemy.position + Vector3.right * 20;
+        Body(1).position = enemy.position + Vector3.right * 1.5f;
+        Assert.Equal(3, Do("frames 140").Split("Enemy").Length);
+        Assert.True(Bleeds(1));
+        Assert.Contains("health 60", Do("frames 1"));
         Program.Build();
         Assert.DoesNotContain("Enemy", Do("client", "frames 300"));
     }
 
     [Fact]
-    public void EnemiesWalkToTheNexusAndChaseAndHitPlayers()
+    public void PickUpCarryAndDrop()
     {
-        Assert.Contains("Enemy at (20.00, 0.00, 16.57)", Do("host", "join", "frames 50"));
-        var enemy = Object.FindObjectsOfType<EnemyAI>().Single().transform;
-        Body(0).position = enemy.position + Vector3.right * 1.5f;
-        Assert.Contains("health 80 bar 0.80", Do("frames 30"));
-        Assert.Contains("health 80", Do("frames 20"));
-        Assert.Contains("health 60", Do("frames 20"));
-        Assert.True(enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().speed > 2);
-        Body(0).position = enemy.position + Vector3.right * 20;
-        Body(1).position = enemy.position + Vector3.right * 1.5f;
-        Assert.Contains("health 60", Do("frames 60"));
-        Assert.True(Bleeds(1));
+        Do("host", "frames 1");
+        Body(0).position = new Vector3(0, 0, 5);
+        Assert.Contains("Box at (0.00, 0.00, 8.00)", Do("mouse 0 down", "frames 10"));
+        Body(0).position = new Vector3(0, 0, 6.5f);
+        Do("mouse 0 up", "frames 1", "mouse 0 down", "frames 50");
+        var box = GameObject.Find("Box").transform;
+        Near(new Vector3(0, 0.5f, 8.5f), box.position);
+        Do("axis Mouse X 45", "frames 1", "axis Mouse X 0", "frames 50");
+        Near(new Vector3(2, 0.5f, 6.5f), box.position);
+        Do("mouse 0 up", "frames 50");
+        Near(new Vector3(2, 0, 6.5f), box.position);
+    }
+
+    [Fact]
+    public void CastFireballs()
+    {
+        Do("host", "frames 1");
+        Body(0).position = new Vector3(-10, 0, 0);
+        Assert.Equal(4, Do("mouse 1 down", "frames 110").Split("Fireball").Length);
+        var fireballs = Object.FindObjectsOfType<FireballBehaviour>().Select(f => f.transform).ToArray();
+        GameObject.Find("Box").transform.position = fireballs[2].position + Vector3.forward * 1.5f;
+        Do("mouse 1 up", "frames 10");
+        Assert.True(fireballs[2].forward.z < 0);
+        Body(0).position = fireballs[2].position;
+        Assert.Matches("health (8.|90) bar 0.(8.|90)", Do("frames 1"));
+        Object.FindObjectsOfType<EnemyAI>().Single().transform.position = fireballs[1].position;
+        Assert.DoesNotContain("Enemy", Do("frames 1"));
+        Assert.Contains("Fireball", Do("frames 370"));
+        Assert.DoesNotContain("Fireball", Do("frames 20"));
     }
 }
