@@ -10,13 +10,12 @@ public class GameTests
 
     static string Do(params string[] commands) => commands.Aggregate("", (_, command) => Program.Execute(command));
     static Transform Body(ulong id) => NetworkManager.Singleton.ConnectedClients[id].PlayerObject.transform;
-    static bool Bleeds(ulong id) => Body(id).Find("Blood").GetComponent<ParticleSystem>().isPlaying;
     static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.2f, $"{actual}");
 
     [Theory]
-    [InlineData("name Ann", "host", 0ul, "player 0 \"Ann\"")]
-    [InlineData("name ", "client", 1ul, "player 1 \"Bob\"")]
-    public void HostOrJoinAGame(string name, string button, ulong id, string shown)
+    [InlineData("name Ann", "host", "player 0 \"Ann\"")]
+    [InlineData("name ", "client", "player 1 \"Bob\"")]
+    public void HostOrJoinAGame(string name, string button, string shown)
     {
         Assert.Contains(shown, Do(name, "address localhost", button, "frames 1"));
         Assert.Equal("localhost", NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Address);
@@ -45,7 +44,7 @@ public class GameTests
         Body(0).position = enemy.position + Vector3.right * 20;
         Body(1).position = enemy.position + Vector3.right * 1.5f;
         Assert.Equal(3, Do("frames 140").Split("Enemy").Length);
-        Assert.True(Bleeds(1));
+        Assert.True(Body(1).Find("Blood").GetComponent<ParticleSystem>().isPlaying);
         Assert.Contains("health 60", Do("frames 1"));
         Program.Build();
         Assert.DoesNotContain("Enemy", Do("client", "frames 300"));
