@@ -29,7 +29,7 @@ public class GameTests
         Do("axis Vertical 1", "key Space down", "frames 10", "key Space up");
         Assert.True(Body(0).position.y > 0.5f);
         Assert.Contains("looking (0.00, 1.00, 0.00)", Do("axis Mouse Y 100", "axis Mouse X 45", "frames 1", "axis Mouse X 0", "frames 10"));
-        Do("axis Vertical 0", "frames 50");
+        Assert.Contains("looking (0.00, 0.00, 1.00)", Do("axis Vertical 0", "frames 50"));
         Near(start + new Vector3(1, 0, 1.1f), Body(0).position);
         Assert.Equal(other, Body(1).position);
     }

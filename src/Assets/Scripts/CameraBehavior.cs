@@ -25,6 +25,7 @@ public class CameraBehavior : NetworkBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (!IsOwner) return;
         float mouseXInput = Input.GetAxis("Mouse X") * cameraSensitivity;
         float mouseYInput = Input.GetAxis("Mouse Y") * cameraSensitivity;
 

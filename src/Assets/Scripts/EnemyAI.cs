@@ -24,6 +24,7 @@ public class EnemyAI : NetworkBehaviour
     {
         if (!IsServer) return;
 
+        if (target == null) target = nexus;
         if (target == nexus) {
             if (detectCooldown <= 0) {
                 detectCooldown = 0.5f;

@@ -21,6 +21,7 @@ public class FireballBehaviour : NetworkBehaviour
     }
 
     void OnCollisionEnter(Collision col) {
+        if (!IsServer) return;
         if (col.gameObject.tag == "Player") {
             ulong id = col.gameObject.GetComponent<NetworkObject>().OwnerClientId;
             col.gameObject.GetComponent<PlayerBehaviour>().DamagePlayerServerRpc(id, Random.Range(10,20));
