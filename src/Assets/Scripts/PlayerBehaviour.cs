@@ -80,7 +80,7 @@ public class PlayerBehaviour : NetworkBehaviour
     [ServerRpc(RequireOwnership = false)]
     public void DamagePlayerServerRpc(ulong playerID, int damage, ServerRpcParams serverRpcParams = default) 
     {
-        NetworkObjectReference player = (NetworkObjectReference)NetworkManager.Singleton.ConnectedClients[playerID].PlayerObject;
+        NetworkObjectReference player = NetworkManager.Singleton.ConnectedClients[playerID].PlayerObject;
         DamagePlayerClientRpc(playerID, damage, player);
     }
 
@@ -89,7 +89,7 @@ public class PlayerBehaviour : NetworkBehaviour
     void DamagePlayerClientRpc(ulong playerID, int damage, NetworkObjectReference playerRef, ClientRpcParams clientRpcParams = default)
     {
         
-        GameObject playerObj = (GameObject)playerRef;
+        GameObject playerObj = playerRef;
         PlayerBehaviour player = playerObj.GetComponent<PlayerBehaviour>();
         player.emitBloodParticles();
         if (NetworkManager.LocalClientId != playerID) return;
