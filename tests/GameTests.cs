@@ -60,10 +60,10 @@ public class GameTests
         Do("mouse 0 up", "frames 1", "mouse 0 down", "frames 50");
         var box = GameObject.Find("Box").transform;
         Near(new Vector3(0, 0.5f, 8.5f), box.position);
-        Do("axis Mouse X 45", "frames 1", "axis Mouse X 0", "frames 50");
-        Near(new Vector3(2, 0.5f, 6.5f), box.position);
+        Do("axis Mouse X 45", "axis Mouse Y 22.5", "frames 1", "axis Mouse X 0", "axis Mouse Y 0", "frames 50");
+        Near(new Vector3(1.41f, 1.91f, 6.5f), box.position);
         Do("mouse 0 up", "frames 50");
-        Near(new Vector3(2, 0, 6.5f), box.position);
+        Near(new Vector3(1.41f, 0, 6.5f), box.position);
     }
 
     [Fact]
